@@ -16,12 +16,12 @@ namespace FVReboot
         /// </summary>
         static bool WaitForFVShutdown(string processName)
         {
-            int waitFor30sec       = 0;
+            int pollCount       = 0;
             bool FV_still_running  = true;
 
-            while (FV_still_running == true && waitFor30sec < 240)
+            while (FV_still_running == true && pollCount < 240)
             {
-                waitFor30sec++;
+                pollCount++;
                 using (System.Diagnostics.Process thisProc = System.Diagnostics.Process.GetCurrentProcess())
                 {
                     // Any process with a matching name counts, including unrelated instances.
@@ -29,7 +29,7 @@ namespace FVReboot
                 }
                 // The sleep is skipped after a successful check and after the 240th check, so the
                 // final result comes without an extra half-second delay.
-                if (FV_still_running == true && waitFor30sec < 240)
+                if (FV_still_running == true && pollCount < 240)
                 {
                     Thread.Sleep(500);
                 }
