@@ -22,11 +22,8 @@ namespace FVReboot
             while (FV_still_running == true && pollCount < 240)
             {
                 pollCount++;
-                using (System.Diagnostics.Process thisProc = System.Diagnostics.Process.GetCurrentProcess())
-                {
-                    // Any process with a matching name counts, including unrelated instances.
-                    FV_still_running = System.Diagnostics.Process.GetProcessesByName(processName).Length > 0;
-                }
+                // Any process with a matching name counts, including unrelated instances.
+                FV_still_running = System.Diagnostics.Process.GetProcessesByName(processName).Length > 0;
                 // The sleep is skipped after a successful check and after the 240th check, so the
                 // final result comes without an extra half-second delay.
                 if (FV_still_running == true && pollCount < 240)
@@ -56,7 +53,7 @@ namespace FVReboot
 
             if (File.Exists(FV_path))
             {
-                System.Diagnostics.Process proc = System.Diagnostics.Process.Start(FV_path);
+                System.Diagnostics.Process.Start(FV_path);
                 Console.WriteLine("Started Flightplan Visualizer !!!");
             }
             else
