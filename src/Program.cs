@@ -16,7 +16,7 @@ namespace FVReboot
         /// </summary>
         static bool WaitForFVShutdown(string processName)
         {
-            int pollCount       = 0;
+            int pollCount          = 0;
             bool FV_still_running  = true;
 
             while (FV_still_running == true && pollCount < 240)
